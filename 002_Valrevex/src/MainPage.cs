@@ -1,0 +1,212 @@
+using System;
+using System.Linq;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Valrevex
+{
+    [XamlFilePath("MainPage.xaml")]
+    public partial class MainPage : ContentPage
+    {
+        public MainPage()
+        {
+            InitializeComponent();
+            MainCarouselView.ItemsSource = App.ListSlider;
+
+            Device.StartTimer(TimeSpan.FromSeconds(10), () =>
+            {
+                // Advances one slide every 10 s and wraps to 0 after the last slide. For example,
+                // with 4 slides the positions run 0,1,2,3,0. An empty ListSlider makes the modulo
+                // divide by zero and throws inside the timer.
+                MainCarouselView.Position = (MainCarouselView.Position + 1) % App.ListSlider.ToList().Count;
+                // Returning true keeps the timer repeating for as long as the app runs. It does
+                // not stop when the page is left.
+                return true;
+            });
+            DetailedList.ItemsSource = App.ListGetNotification;
+            Device.BeginInvokeOnMainThread(async () =>
+        {
+            // One HitService instance serves every fetch in this delegate.
+            HitService mm = new HitService();
+            await mm.GetVersionUpdate();
+
+            try
+            {
+                // The version check runs here after GetVersionUpdate has refreshed List_APIMaster.
+                // OnAppearing repeats it on every appearance, possibly against older data, so the
+                // optional-update prompt can show twice.
+                int indexa = App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "");
+
+                if (indexa != -1)
+                {
+                    // Versions are compared as decimals, so "1.10" counts as lower than "1.9". A
+                    // value that does not parse, such as "1.2.3", throws and the empty catch skips
+                    // the whole check.
+                    if (decimal.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > decimal.Parse(VersionTracking.CurrentVersion))
+                    {
+                        if (App.List_APIMaster.ElementAt(indexa).app_update_type == "M")
+                        {
+                            // A mandatory update ("M") replaces the root page. The return then
+                            // skips every master-data refresh below it.
+                            Application.Current.MainPage = new NavigationPage(new UpdateNowPage(indexa)) { BarBackgroundColor = Color.FromHex("#1976D2"), BarTextColor = Color.WhiteSmoke };
+                            return;
+                        }
+                        else
+                        {
+                            var answer = await DisplayAlert("New Version Available", "There is a newer version v(" + App.List_APIMaster.ElementAt(indexa).app_version + ") of this app available\n\nWhat's New: " + App.List_APIMaster.ElementAt(indexa).app_update_remarks, "Update Now", "Cancel");
+                            if (answer == true)
+                            {
+                                await Launcher.OpenAsync(App.List_APIMaster.ElementAt(indexa).app_download_link);
+                            }
+                        }
+                    }
+                }
+            }
+            catch { }
+
+
+            try
+            {
+                // Each refresh runs only when its APIMaster row has UpdateY_N "Y". When no row
+                // matches, ElementAt(0) throws and that refresh is skipped silently.
+                if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetRestHouse")).ElementAt(0).UpdateY_N == "Y")
+                {
+                    Loading_activity.IsVisible = true;
+                    await mm.GetRestHouse();
+                    // If the fetch throws, this line is never reached and the loading overlay
+                    // stays visible.
+                    Loading_activity.IsVisible = false;
+                }
+            }
+            catch { }
+            try
+            {
+                if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetSYSATRONotifications")).ElementAt(0).UpdateY_N == "Y")
+                { 
+                    Loading_activity.IsVisible = true;
+                    await mm.GetSYSATRONotifications();
+                    Loading_activity.IsVisible = false;
+                }
+            }
+            catch { }
+
+            try
+            {
+                if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetVisitPurpose")).ElementAt(0).UpdateY_N == "Y")
+                {
+                    Loading_activity.IsVisible = true;
+                    await mm.GetVisitPurpose();
+                    Loading_activity.IsVisible = false;
+                }
+            }
+            catch { await mm.GetVisitPurpose(); }
+            try
+            {
+                if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetFamilyRelation")).ElementAt(0).UpdateY_N == "Y")
+                {
+                    Loading_activity.IsVisible = true;
+                    await mm.GetFamilyRelation();
+                    Loading_activity.IsVisible = false;
+                }
+            }
+            catch { await mm.GetFamilyRelation(); }
+        });
+        }
+
+        /// <summary>
+        /// async void override. Every step sits in try/catch because exceptions here cannot be
+        /// awaited by the caller.
+        /// </summary>
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            try
+            {
+                int indexa = App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "");
+
+                if (indexa != -1)
+                {
+                    if (decimal.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > decimal.Parse(VersionTracking.CurrentVersion))
+                    {
+                        if (App.List_APIMaster.ElementAt(indexa).app_update_type == "M")
+                        {
+                            Application.Current.MainPage = new NavigationPage(new UpdateNowPage(indexa)) { BarBackgroundColor = Color.FromHex("#1976D2"), BarTextColor = Color.WhiteSmoke };
+                            return;
+                        }
+                        else
+                        {
+                            var answer = await DisplayAlert("New Version Available", "There is a newer version v(" + App.List_APIMaster.ElementAt(indexa).app_version + ") of this app available\n\nWhat's New: " + App.List_APIMaster.ElementAt(indexa).app_update_remarks, "Update Now", "Cancel");
+                            if (answer == true)
+                            {
+                                await Launcher.OpenAsync(App.List_APIMaster.ElementAt(indexa).app_download_link);
+                                // Once the store link is opened, this appearance skips the
+                                // refreshes. Cancelling falls through to them instead.
+                                return;
+                            }
+                        } 
+                    }
+                }
+
+                // Only rest houses, notifications and visit purposes are refreshed here. Family
+                // relations are refreshed only in the constructor.
+                try
+                {
+                    if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetRestHouse")).ElementAt(0).UpdateY_N == "Y")
+                    {
+                        HitService mm = new HitService();
+                        Loading_activity.IsVisible = true;
+                        await mm.GetRestHouse();
+                        Loading_activity.IsVisible = false;
+                    }
+                }
+                catch { }
+                try
+                {
+                    if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetSYSATRONotifications")).ElementAt(0).UpdateY_N == "Y")
+                    {
+                        HitService mm = new HitService();
+                        Loading_activity.IsVisible = true;
+                        await mm.GetSYSATRONotifications();
+                        Loading_activity.IsVisible = false;
+                    }
+                }
+                catch { }
+
+                try
+                {
+                    if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetVisitPurpose")).ElementAt(0).UpdateY_N == "Y")
+                    {
+                        HitService mm = new HitService();
+                        Loading_activity.IsVisible = true;
+                        await mm.GetVisitPurpose();
+                        Loading_activity.IsVisible = false;
+                    }
+                }
+                catch
+                {
+                    HitService mm = new HitService();
+                    await mm.GetVisitPurpose();
+                }
+            }
+            catch { }
+        }
+        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            // Fire-and-forget navigation. Quick repeated taps can push several booking pages.
+            Navigation.PushAsync(new NewApplicationPage2());
+        }
+
+        private async void DetailedList_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            // A null item or link leads into DownloadPDF anyway. A throw there ends this async
+            // void handler with the overlay still shown.
+            GetNotification tappedItem = e.Item as GetNotification;
+            Loading_activity.IsVisible = true;
+            await App.DownloadPDF(tappedItem.Notification_Link);
+            Loading_activity.IsVisible = false;
+        }
+
+
+    }
+}
