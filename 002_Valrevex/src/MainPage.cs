@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Valrevex
 {
-    [XamlFilePath("MainPage.xaml")]
     public partial class MainPage : ContentPage
     {
         public MainPage()
@@ -82,10 +81,10 @@ namespace Valrevex
             catch { }
             try
             {
-                if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetSYSATRONotifications")).ElementAt(0).UpdateY_N == "Y")
+                if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetGADNotifications")).ElementAt(0).UpdateY_N == "Y")
                 { 
                     Loading_activity.IsVisible = true;
-                    await mm.GetSYSATRONotifications();
+                    await mm.GetGADNotifications();
                     Loading_activity.IsVisible = false;
                 }
             }
@@ -163,11 +162,11 @@ namespace Valrevex
                 catch { }
                 try
                 {
-                    if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetSYSATRONotifications")).ElementAt(0).UpdateY_N == "Y")
+                    if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetGADNotifications")).ElementAt(0).UpdateY_N == "Y")
                     {
                         HitService mm = new HitService();
                         Loading_activity.IsVisible = true;
-                        await mm.GetSYSATRONotifications();
+                        await mm.GetGADNotifications();
                         Loading_activity.IsVisible = false;
                     }
                 }

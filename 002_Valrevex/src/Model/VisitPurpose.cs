@@ -1,0 +1,8 @@
+namespace Valrevex
+{
+    public class VisitPurpose
+    {
+        public string PurposeCode { get; set; }
+        public string Purpose { get; set; }
+    }
+}
