@@ -3,6 +3,8 @@ using System.IO;
 using Xamarin.Forms;
 using Valrevex.Droid;
 
+[assembly: Dependency(typeof(Android_SQLite))]
+
 namespace Valrevex.Droid
 {
     public class Android_SQLite : ISQLite
