@@ -16,8 +16,7 @@ namespace Valrevex
         {
             InitializeComponent();
             // Any failure here, such as an empty array or a missing field, is swallowed, so later
-            // labels stay blank and the buttons keep their XAML defaults: NAC shown, Cancel
-            // hidden.
+            // labels stay blank and the buttons keep their XAML defaults: NAC and Cancel hidden.
             try
             {
                 Mobile = MobileNo;

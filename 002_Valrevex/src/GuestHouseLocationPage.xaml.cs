@@ -23,6 +23,13 @@ namespace Valrevex
             DetailedList.HeightRequest = App.ListAccommodations.Count() * 105;
         }
 
+        // The start's refresh replaces App.ListAccommodations after this page is built.
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            DetailedList.ItemsSource = App.ListAccommodations;
+        }
+
         private void Btn_Close_Clicked(object sender, EventArgs e)
         {
             iFrameView.IsVisible = false;

@@ -735,7 +735,7 @@ namespace Valrevex
                             }
 
                             APIMasterDatabase aPIRoom = new APIMasterDatabase();
-                            aPIRoom.UpdateDataDone("GetVisitPurpose");
+                            aPIRoom.UpdateDataDone("GetFamilyRelation");
 
                             App.ListFamilyRelations =  familyRelationDatabase.FillFamilyRelation().ToList();
                             return App.ListFamilyRelations;
