@@ -4,6 +4,8 @@ using Android.Webkit;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Valrevex.CustomWebView), typeof(Valrevex.Droid.CustomWebViewRenderer))]
+
 namespace Valrevex.Droid
 {
     public class CustomWebViewRenderer : WebViewRenderer
