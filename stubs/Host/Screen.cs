@@ -3,7 +3,6 @@
 // and takes one command a line: tap X, type X TEXT, pick X N, toggle X, check X, date X dd-MM-yyyy,
 // row X N, tab N, back, an answer to the open dialog (ok, cancel, a choice, a prompt's text), quit.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -107,7 +106,7 @@ namespace Valrevex.Droid
             yield return page;
             IEnumerable<Page> children = page is NavigationPage navigation ? navigation.Navigation.NavigationStack
                 : page is TabbedPage tabbed ? tabbed.Children : Enumerable.Empty<Page>();
-            foreach (Page child in children.Concat(page.Navigation.ModalStack).ToList())
+            foreach (Page child in children.ToList())
             {
                 foreach (Page inner in PagesOf(child))
                     yield return inner;
@@ -235,7 +234,8 @@ namespace Valrevex.Droid
             }
             if (taps.Any())
             {
-                output.WriteLine(indent + "Tap " + (NameOf(taps[0], names, null) ?? name ?? "") + ":");
+                var pictures = Descendants(view).OfType<Image>().Select(image => (image.Source as FileImageSource)?.File);
+                output.WriteLine(indent + "Tap " + (NameOf(taps[0], names, null) ?? name ?? "") + ": " + string.Join(" ", pictures));
                 indent += "  ";
             }
             if (view is Layout<View> layout)
@@ -310,36 +310,38 @@ namespace Valrevex.Droid
             string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string verb = words.Length > 0 ? words[0] : "";
             string rest = words.Length > 1 ? words[1] : "";
+            // Text boxes, pickers, dates and lists are named by x:Name, then comes the value.
+            string[] nameAndValue = rest.Split(' ', 2);
+            string name = nameAndValue[0];
+            string value = nameAndValue.Length > 1 ? nameAndValue[1] : "";
             switch (verb)
             {
                 case "tap":
                     Tap(Find(rest));
                     break;
                 case "type":
-                    string[] nameAndText = rest.Split(' ', 2);
-                    ((InputView)Find(nameAndText[0])).Text = nameAndText.Length > 1 ? nameAndText[1] : "";
+                    Use<InputView>(name, input => input.Text = value);
                     break;
                 case "pick":
-                    string[] nameAndIndex = rest.Split(' ');
-                    ((Picker)Find(nameAndIndex[0])).SelectedIndex = int.Parse(nameAndIndex[1]);
+                    Use<Picker>(name, picker => picker.SelectedIndex = int.Parse(value));
                     break;
                 case "toggle":
-                    var toggle = (Switch)Find(rest);
-                    toggle.IsToggled = !toggle.IsToggled;
+                    Use<Switch>(rest, toggle => toggle.IsToggled = !toggle.IsToggled);
                     break;
                 case "check":
-                    ((RadioButton)Find(rest)).IsChecked = true;
+                    Use<RadioButton>(rest, radio => radio.IsChecked = true);
                     break;
                 case "date":
-                    string[] nameAndDate = rest.Split(' ');
-                    ((DatePicker)Find(nameAndDate[0])).Date = DateTime.ParseExact(nameAndDate[1], "dd-MM-yyyy", CultureInfo.InvariantCulture);
+                    Use<DatePicker>(name, date => date.Date = DateTime.ParseExact(value, "dd-MM-yyyy", CultureInfo.InvariantCulture));
                     break;
                 case "row":
-                    string[] nameAndRow = rest.Split(' ');
-                    ((ListView)Find(nameAndRow[0])).NotifyRowTapped(int.Parse(nameAndRow[1]), null);
+                    Use<ListView>(name, list => list.NotifyRowTapped(int.Parse(value), null));
                     break;
                 case "tab":
-                    Tabs.CurrentPage = Tabs.Children[int.Parse(rest)];
+                    if (Tabs == null)
+                        output.WriteLine("No tabs on this page");
+                    else
+                        Tabs.CurrentPage = Tabs.Children[int.Parse(rest)];
                     break;
                 case "back":
                     if (Current.Navigation.NavigationStack.Count > 1)
@@ -349,6 +351,17 @@ namespace Valrevex.Droid
                     output.WriteLine("Unknown command: " + line);
                     break;
             }
+        }
+
+        // Acts on an element of the current page as a finger would: not on a disabled or read-only one.
+        void Use<T>(string key, Action<T> act) where T : VisualElement
+        {
+            if (!(Find(key) is T element))
+                output.WriteLine("No " + typeof(T).Name + " named or showing '" + key + "'");
+            else if (!element.IsEnabled || element is InputView input && input.IsReadOnly)
+                output.WriteLine(key + " is disabled");
+            else
+                act(element);
         }
 
         static void Answer(object dialog, string answer)
@@ -393,7 +406,7 @@ namespace Valrevex.Droid
                         tap.SendTapped(null);
                     break;
                 default:
-                    output.WriteLine("Nothing to tap there");
+                    output.WriteLine("Nothing to tap named or showing that, or it is disabled");
                     break;
             }
         }
@@ -422,7 +435,7 @@ namespace Valrevex.Droid
             }
             var found = candidates.FirstOrDefault(candidate => string.Equals(candidate.text?.Trim(), key, StringComparison.OrdinalIgnoreCase)).element
                 ?? candidates.FirstOrDefault(candidate => candidate.text != null && candidate.text.Contains(key, StringComparison.OrdinalIgnoreCase)).element;
-            return found ?? throw new ArgumentException("No element named or showing '" + key + "'");
+            return found;
         }
         #endregion
     }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -79,7 +80,8 @@ namespace Valrevex.Tests
 
                 // The relations are listed by name: Parents, the second, is the service's id 4.
                 Assert.Matches("Application " + code + " stored: RestHouseCode=R1000004, ApplicantName=Ravi Kumar, .*Address=1 Mall Road, Shimla, Mobile=" + Flows.Mobile
-                    + @", .*CheckedInByCode=2, checkedInName=Asha, Meena, PurposeCode=2, NoOfRooms=2, .*DocType_ID=12 base64 chars, .*fam_rel_id=4", server.Output);
+                    + ", .*RequestDateFrom=" + DateTime.Today.ToString("dd-MM-yyyy") + ", RequestDateTo=" + DateTime.Today.AddDays(2).ToString("dd-MM-yyyy")
+                    + @", CheckedInByCode=2, checkedInName=Asha, Meena, PurposeCode=2, NoOfRooms=2, .*DocType_ID=12 base64 chars, .*fam_rel_id=4", server.Output);
                 string status = Flows.Status(phone, code);
                 Assert.Contains("Label ApplicantName: Ravi Kumar", status);
                 Assert.Contains("Label Location: Landaria Bhawan (Delhi)", status);
