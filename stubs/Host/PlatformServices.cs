@@ -61,7 +61,7 @@ namespace Valrevex.Droid
 
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine("Launcher: " + uri);
+        public void OpenUriAction(Uri uri) => Xamarin.Essentials.Launcher.OpenAsync(uri.OriginalString);
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {

@@ -238,15 +238,8 @@ namespace Valrevex.Droid
                 output.WriteLine(indent + "Tap " + (NameOf(taps[0], names, null) ?? name ?? "") + ": " + string.Join(" ", pictures));
                 indent += "  ";
             }
-            if (view is Layout<View> layout)
-            {
-                foreach (View child in layout.Children)
-                    PrintView(child, names, indent);
-            }
-            else if (view is ContentView contentView)
-                PrintView(contentView.Content, names, indent);
-            else if (view is ScrollView scroll)
-                PrintView(scroll.Content, names, indent);
+            foreach (View child in Children(view))
+                PrintView(child, names, indent);
         }
 
         static string TextOf(Label label)
@@ -264,13 +257,14 @@ namespace Valrevex.Droid
             return string.Join(" ", Descendants(cell.View).OfType<Label>().Select(TextOf).Where(text => !string.IsNullOrEmpty(text)));
         }
 
+        static IEnumerable<View> Children(View view) => view is Layout<View> layout ? layout.Children
+            : view is ContentView content ? new[] { content.Content }
+            : view is ScrollView scroll ? new[] { scroll.Content } : Enumerable.Empty<View>();
+
         static IEnumerable<View> Descendants(View view)
         {
             yield return view;
-            IEnumerable<View> children = view is Layout<View> layout ? layout.Children
-                : view is ContentView content ? new[] { content.Content }
-                : view is ScrollView scroll ? new[] { scroll.Content } : Enumerable.Empty<View>();
-            foreach (View child in children.Where(child => child != null && child.IsVisible))
+            foreach (View child in Children(view).Where(child => child != null && child.IsVisible))
             {
                 foreach (View inner in Descendants(child))
                     yield return inner;

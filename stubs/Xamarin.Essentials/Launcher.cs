@@ -15,8 +15,6 @@ namespace Xamarin.Essentials
             Console.WriteLine("Launcher: " + uri);
             return Task.CompletedTask;
         }
-
-        public static Task OpenAsync(Uri uri) => OpenAsync(uri.OriginalString);
     }
 
     public static class Share
