@@ -15,6 +15,8 @@ namespace Xamarin.Essentials
             Console.WriteLine("Launcher: " + uri);
             return Task.CompletedTask;
         }
+
+        public static Task OpenAsync(Uri uri) => OpenAsync(uri.OriginalString);
     }
 
     public static class Share
