@@ -39,11 +39,9 @@ namespace Valrevex
             return "success";
         }
 
-        public string DeleteAccommodationByID(int _ID)
+        public string DeleteAccommodationByID(string _ID)
         {
-            // The code is compared as a number here, while seeded codes are text such as
-            // 'R1000004', so those rows are not matched by this delete.
-            conn.Query<Accommodation>("delete from Accommodation where RestHouseCode = " + _ID + "");
+            conn.Query<Accommodation>("delete from Accommodation where RestHouseCode = ?", _ID);
             return "success";
         }
 

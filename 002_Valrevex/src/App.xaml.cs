@@ -316,8 +316,9 @@ namespace Valrevex
                 }
                 return null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await Current.MainPage.DisplayAlert(Titlename, ex.Message, "OK");
                 return null;
             }
         }
@@ -330,8 +331,9 @@ namespace Valrevex
                 {
                     if (Device.RuntimePlatform == "Android")
                     {
-                        HttpClient client = new HttpClient();
-                        byte[] bytess = await client.GetByteArrayAsync(url);
+                        byte[] bytess;
+                        using (HttpClient client = new HttpClient())
+                            bytess = await client.GetByteArrayAsync(url);
 
                         if (bytess.Length > 1)
                         {

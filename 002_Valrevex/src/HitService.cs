@@ -143,19 +143,6 @@ namespace Valrevex
                         }
                     }
 
-                    if(mobileno== "9000000001")
-                    {
-                        App.OTPID = "1234";
-                        App.OTPNo = "123456";
-                        return 200;
-                    }
-
-                    if (mobileno == "9000000002")
-                    {
-                        App.OTPID = "1234";
-                        App.OTPNo = "123456";
-                        return 200;
-                    }
                     using (var client = new HttpClient
                     {
                         BaseAddress = new Uri(App.BaseAPI + "/SendOTP"),
@@ -854,6 +841,11 @@ namespace Valrevex
                                         {
                                             string updated_on = App.List_APIMaster.FindAll(x => x.api_name == myDetails.api_name).ElementAt(index: 0).updated_on;
 
+                                            // The table was emptied above: a known row goes back with its flag,
+                                            // and a changed date flags it below.
+                                            myDetails.UpdateY_N = App.List_APIMaster.FindAll(x => x.api_name == myDetails.api_name).ElementAt(index: 0).UpdateY_N;
+                                            aPIMasterDatabase.AddAPIMaster(myDetails);
+
                                             if (updated_on != myDetails.updated_on)
                                             {
                                                 myDetails.updated_on = root["updated_on"].ToString();
@@ -1066,6 +1058,9 @@ namespace Valrevex
 
                         try
                         {
+                            // An answer with no array, such as a message object, is read by the catch.
+                            if (GetUntilOrEmpty(result, ">[") == "")
+                                throw new FormatException();
                             result = GetUntilOrEmpty(result, ">[").Replace("</string>", "");
                         }
                         catch

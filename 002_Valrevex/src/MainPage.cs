@@ -8,6 +8,8 @@ namespace Valrevex
 {
     public partial class MainPage : ContentPage
     {
+        private bool appeared;
+
         public MainPage()
         {
             InitializeComponent();
@@ -19,9 +21,9 @@ namespace Valrevex
                 // with 4 slides the positions run 0,1,2,3,0. An empty ListSlider makes the modulo
                 // divide by zero and throws inside the timer.
                 MainCarouselView.Position = (MainCarouselView.Position + 1) % App.ListSlider.ToList().Count;
-                // Returning true keeps the timer repeating for as long as the app runs. It does
-                // not stop when the page is left.
-                return true;
+                // The timer repeats while this page's tabs are the app's main page, and stops once
+                // they are replaced, such as after logout or a submitted application.
+                return Parent?.Parent == Application.Current.MainPage;
             });
             DetailedList.ItemsSource = App.ListGetNotification;
             Device.BeginInvokeOnMainThread(async () =>
@@ -33,16 +35,14 @@ namespace Valrevex
             try
             {
                 // The version check runs here after GetVersionUpdate has refreshed List_APIMaster.
-                // OnAppearing repeats it on every appearance, possibly against older data, so the
-                // optional-update prompt can show twice.
+                // OnAppearing repeats it on every later appearance.
                 int indexa = App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "");
 
                 if (indexa != -1)
                 {
-                    // Versions are compared as decimals, so "1.10" counts as lower than "1.9". A
-                    // value that does not parse, such as "1.2.3", throws and the empty catch skips
-                    // the whole check.
-                    if (decimal.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > decimal.Parse(VersionTracking.CurrentVersion))
+                    // Versions are compared part by part, so "1.10" is higher than "1.9" and "1.0.1"
+                    // higher than "1.0".
+                    if (Version.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > Version.Parse(VersionTracking.CurrentVersion))
                     {
                         if (App.List_APIMaster.ElementAt(indexa).app_update_type == "M")
                         {
@@ -122,11 +122,14 @@ namespace Valrevex
             base.OnAppearing();
             try
             {
-                int indexa = App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "");
+                // The first appearance leaves the version check to the constructor's, which runs
+                // on the service's fresh version rows, so the update is asked once.
+                int indexa = appeared ? App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "") : -1;
+                appeared = true;
 
                 if (indexa != -1)
                 {
-                    if (decimal.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > decimal.Parse(VersionTracking.CurrentVersion))
+                    if (Version.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > Version.Parse(VersionTracking.CurrentVersion))
                     {
                         if (App.List_APIMaster.ElementAt(indexa).app_update_type == "M")
                         {

@@ -16,12 +16,11 @@ namespace Valrevex
         }
         private async void Btn_Dwnld_Clicked(object sender, EventArgs e)
         {
-            // Shares a fixed app-data file path; if mybooking.pdf has not been saved yet, the
-            // share request has no file to send.
+            // Shares mybooking.pdf from the folder App.WriteFileFromByteArray saved it to.
             await Share.RequestAsync(new ShareFileRequest
             {
                 Title = this.Title,
-                File = new ShareFile("/data/user/0/nic.hp.valrevex/files/mybooking.pdf")
+                File = new ShareFile(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "mybooking.pdf"))
             }
             );
         }

@@ -36,6 +36,13 @@ namespace Valrevex.Tests
                 phone.Do("back");
                 Assert.Contains("(FillProfilePage)", phone.Do("tap Edit Profile"));
             }
+            // Each mobile gets its OTP from the service.
+            using (var server = new Server())
+            using (var phone = new Phone(server.Url))
+            {
+                string otpEntry = phone.Do("tab 3", "type MobileNo 9000000001", "tap Generate OTP");
+                Assert.Contains("Entry OTP: (OTP for ID: " + server.Sms("9000000001").Reference + ")", otpEntry);
+            }
         }
 
         [Fact]

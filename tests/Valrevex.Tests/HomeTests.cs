@@ -16,7 +16,7 @@ namespace Valrevex.Tests
                 Assert.Contains("== Him Atithi (MyWebPage) ==", viewer);
                 Assert.Contains("PDF viewer: " + Path.Combine(phone.Data, "mybooking.pdf"), viewer);
                 Assert.Contains("(Instructions Regarding Reservation of Rooms dt. 19.03.2021) Tj", File.ReadAllText(Path.Combine(phone.Data, "mybooking.pdf")));
-                Assert.Contains("Share: : /data/user/0/nic.hp.valrevex/files/mybooking.pdf", phone.Do("tap Btn_Dwnld"));
+                Assert.Contains("Share: : " + Path.Combine(phone.Data, "mybooking.pdf"), phone.Do("tap Btn_Dwnld"));
 
                 phone.Do("back");
                 server.Dispose();

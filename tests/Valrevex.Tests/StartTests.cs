@@ -47,6 +47,12 @@ namespace Valrevex.Tests
                 Assert.Contains("[0 Landaria Bhawan (Delhi), 1 Landaria Sadan (Delhi), 2 Landaria Bhawan (Chandigarh), 3 Willy’s Park Circuit House(Shimla)]", booking);
                 phone.Do("pick Picker_Purpose 1");
                 Assert.Contains("Picker Picker_Relation: (Select Relation) [0 Daughter, 1 Parents, 2 Son, 3 Spouse]", phone.Do("check Family"));
+                phone.Quit();
+
+                // The next start's refresh keeps the rows it already had.
+                using (new Phone(server.Url, phone.Data))
+                using (var database = new SQLite.SQLiteConnection(Path.Combine(phone.Data, "valreVex_fenvonor.sqlite")))
+                    Assert.Equal(4, database.Query<APIMaster>("select * from APIMaster").Count);
             }
         }
 
@@ -66,6 +72,10 @@ namespace Valrevex.Tests
                 phone.Do("tab 1", "tab 0");
                 Assert.Contains("Launcher: https://store.example/valrevex", phone.Do("ok"));
             }
+            // Versions are compared part by part.
+            using (var server = new Server("--app-version 1.0.1"))
+            using (var phone = new Phone(server.Url))
+                Assert.Contains("There is a newer version v(1.0.1) of this app available", phone.Screen);
         }
 
         [Fact]
