@@ -95,9 +95,9 @@ namespace Valrevex
                 };
             }
         }
-        public static List<Accommodation> Randomize<Accommodation>(List<Accommodation> list)
+        public static List<T> Randomize<T>(List<T> list)
         {
-            List<Accommodation> randomizedList = new List<Accommodation>();
+            List<T> randomizedList = new List<T>();
             Random rnd = new Random();
             while (list.Count > 0)
             {

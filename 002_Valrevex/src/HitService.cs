@@ -167,11 +167,11 @@ namespace Valrevex
 
                         try
                         {
-                            JObject jsonArray = JObject.Parse(result);
+                            JObject jsonObject = JObject.Parse(result);
 
-                            App.OTPID = jsonArray["otp_ref_id"].ToString();
+                            App.OTPID = jsonObject["otp_ref_id"].ToString();
 
-                            App.OTPNo = jsonArray["otp_str"].ToString();
+                            App.OTPNo = jsonObject["otp_str"].ToString();
 
                             return 200;
                         }
@@ -274,9 +274,9 @@ namespace Valrevex
                         {
                             try
                             {
-                                JObject jsonArray = JObject.Parse(@result);
+                                JObject jsonObject = JObject.Parse(@result);
 
-                                await Application.Current.MainPage.DisplayAlert("Application ID: "+ApplicationCode_, jsonArray["response"].ToString(), "OK");
+                                await Application.Current.MainPage.DisplayAlert("Application ID: "+ApplicationCode_, jsonObject["response"].ToString(), "OK");
 
                                 return null;
                             }
@@ -522,8 +522,8 @@ namespace Valrevex
                                 }
                             }
 
-                            APIMasterDatabase aPIRoom = new APIMasterDatabase();
-                            aPIRoom.UpdateDataDone("GetRestHouse");
+                            APIMasterDatabase aPIMasterDatabase = new APIMasterDatabase();
+                            aPIMasterDatabase.UpdateDataDone("GetRestHouse");
 
                             App.ListAccommodations = accommodationDatabase.FillAccommodation().ToList();
 
@@ -622,8 +622,8 @@ namespace Valrevex
                                 }
                             }
 
-                            APIMasterDatabase aPIRoom = new APIMasterDatabase();
-                            aPIRoom.UpdateDataDone("GetVisitPurpose");
+                            APIMasterDatabase aPIMasterDatabase = new APIMasterDatabase();
+                            aPIMasterDatabase.UpdateDataDone("GetVisitPurpose");
 
                             App.ListVisitPurposes = visitPurposeDatabase.FillVisitPurpose().ToList();
 
@@ -721,8 +721,8 @@ namespace Valrevex
                                 }
                             }
 
-                            APIMasterDatabase aPIRoom = new APIMasterDatabase();
-                            aPIRoom.UpdateDataDone("GetFamilyRelation");
+                            APIMasterDatabase aPIMasterDatabase = new APIMasterDatabase();
+                            aPIMasterDatabase.UpdateDataDone("GetFamilyRelation");
 
                             App.ListFamilyRelations =  familyRelationDatabase.FillFamilyRelation().ToList();
                             return App.ListFamilyRelations;
@@ -933,7 +933,7 @@ namespace Valrevex
 
         public async Task<int> GetGADNotifications()
         {
-            GetNotificationDatabase aPIMasterDatabase = new GetNotificationDatabase();
+            GetNotificationDatabase getNotificationDatabase = new GetNotificationDatabase();
 
             if (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet)
             {
@@ -981,16 +981,16 @@ namespace Valrevex
 
                                     myDetails.Notification_Text = root["Notification_Text"].ToString();
 
-                                    aPIMasterDatabase.AddGetNotification(myDetails);
+                                    getNotificationDatabase.AddGetNotification(myDetails);
 
                                 }
 
                             }
 
-                            APIMasterDatabase aPIRoom = new APIMasterDatabase();
-                            aPIRoom.UpdateDataDone("GetGADNotifications");
+                            APIMasterDatabase aPIMasterDatabase = new APIMasterDatabase();
+                            aPIMasterDatabase.UpdateDataDone("GetGADNotifications");
 
-                            aPIMasterDatabase.FillGetNotification();
+                            getNotificationDatabase.FillGetNotification();
 
                             return 200;
 
@@ -1085,9 +1085,9 @@ namespace Valrevex
                         {
                             try
                             {
-                                JObject jsonArray = JObject.Parse(@result);
+                                JObject jsonObject = JObject.Parse(@result);
 
-                                await Application.Current.MainPage.DisplayAlert("Application ID: " + ApplicationCode_, jsonArray["response"].ToString(), "OK");
+                                await Application.Current.MainPage.DisplayAlert("Application ID: " + ApplicationCode_, jsonObject["response"].ToString(), "OK");
 
                                 return null;
                             }
@@ -1162,13 +1162,13 @@ namespace Valrevex
                         try
                         {
 
-                            JObject jsonArray = JObject.Parse(@result);
+                            JObject jsonObject = JObject.Parse(@result);
 
-                            if (jsonArray.HasValues)
+                            if (jsonObject.HasValues)
                             {
-                                await Application.Current.MainPage.DisplayAlert(App.Titlename, jsonArray["response"].ToString(), "Ok");
+                                await Application.Current.MainPage.DisplayAlert(App.Titlename, jsonObject["response"].ToString(), "Ok");
 
-                                if (jsonArray["AppId"].ToString() != "-1")
+                                if (jsonObject["AppId"].ToString() != "-1")
                                 {
                                     
                                     return 200;

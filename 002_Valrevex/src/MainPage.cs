@@ -29,34 +29,34 @@ namespace Valrevex
             Device.BeginInvokeOnMainThread(async () =>
         {
             // One HitService instance serves every fetch in this delegate.
-            HitService mm = new HitService();
-            await mm.GetVersionUpdate();
+            HitService service = new HitService();
+            await service.GetVersionUpdate();
 
             try
             {
                 // The version check runs here after GetVersionUpdate has refreshed List_APIMaster.
                 // OnAppearing repeats it on every later appearance.
-                int indexa = App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "");
+                int index = App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "");
 
-                if (indexa != -1)
+                if (index != -1)
                 {
                     // Versions are compared part by part, so "1.10" is higher than "1.9" and "1.0.1"
                     // higher than "1.0".
-                    if (Version.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > Version.Parse(VersionTracking.CurrentVersion))
+                    if (Version.Parse(App.List_APIMaster.ElementAt(index).app_version) > Version.Parse(VersionTracking.CurrentVersion))
                     {
-                        if (App.List_APIMaster.ElementAt(indexa).app_update_type == "M")
+                        if (App.List_APIMaster.ElementAt(index).app_update_type == "M")
                         {
                             // A mandatory update ("M") replaces the root page. The return then
                             // skips every master-data refresh below it.
-                            Application.Current.MainPage = new NavigationPage(new UpdateNowPage(indexa)) { BarBackgroundColor = Color.FromHex("#1976D2"), BarTextColor = Color.WhiteSmoke };
+                            Application.Current.MainPage = new NavigationPage(new UpdateNowPage(index)) { BarBackgroundColor = Color.FromHex("#1976D2"), BarTextColor = Color.WhiteSmoke };
                             return;
                         }
                         else
                         {
-                            var answer = await DisplayAlert("New Version Available", "There is a newer version v(" + App.List_APIMaster.ElementAt(indexa).app_version + ") of this app available\n\nWhat's New: " + App.List_APIMaster.ElementAt(indexa).app_update_remarks, "Update Now", "Cancel");
+                            var answer = await DisplayAlert("New Version Available", "There is a newer version v(" + App.List_APIMaster.ElementAt(index).app_version + ") of this app available\n\nWhat's New: " + App.List_APIMaster.ElementAt(index).app_update_remarks, "Update Now", "Cancel");
                             if (answer == true)
                             {
-                                await Launcher.OpenAsync(App.List_APIMaster.ElementAt(indexa).app_download_link);
+                                await Launcher.OpenAsync(App.List_APIMaster.ElementAt(index).app_download_link);
                             }
                         }
                     }
@@ -72,7 +72,7 @@ namespace Valrevex
                 if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetRestHouse")).ElementAt(0).UpdateY_N == "Y")
                 {
                     Loading_activity.IsVisible = true;
-                    await mm.GetRestHouse();
+                    await service.GetRestHouse();
                     // If the fetch throws, this line is never reached and the loading overlay
                     // stays visible.
                     Loading_activity.IsVisible = false;
@@ -84,7 +84,7 @@ namespace Valrevex
                 if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetGADNotifications")).ElementAt(0).UpdateY_N == "Y")
                 { 
                     Loading_activity.IsVisible = true;
-                    await mm.GetGADNotifications();
+                    await service.GetGADNotifications();
                     Loading_activity.IsVisible = false;
                 }
             }
@@ -95,21 +95,21 @@ namespace Valrevex
                 if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetVisitPurpose")).ElementAt(0).UpdateY_N == "Y")
                 {
                     Loading_activity.IsVisible = true;
-                    await mm.GetVisitPurpose();
+                    await service.GetVisitPurpose();
                     Loading_activity.IsVisible = false;
                 }
             }
-            catch { await mm.GetVisitPurpose(); }
+            catch { await service.GetVisitPurpose(); }
             try
             {
                 if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetFamilyRelation")).ElementAt(0).UpdateY_N == "Y")
                 {
                     Loading_activity.IsVisible = true;
-                    await mm.GetFamilyRelation();
+                    await service.GetFamilyRelation();
                     Loading_activity.IsVisible = false;
                 }
             }
-            catch { await mm.GetFamilyRelation(); }
+            catch { await service.GetFamilyRelation(); }
         });
         }
 
@@ -124,24 +124,24 @@ namespace Valrevex
             {
                 // The first appearance leaves the version check to the constructor's, which runs
                 // on the service's fresh version rows, so the update is asked once.
-                int indexa = appeared ? App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "") : -1;
+                int index = appeared ? App.List_APIMaster.FindIndex(x => x.app_version != null && x.app_version != "") : -1;
                 appeared = true;
 
-                if (indexa != -1)
+                if (index != -1)
                 {
-                    if (Version.Parse(App.List_APIMaster.ElementAt(indexa).app_version) > Version.Parse(VersionTracking.CurrentVersion))
+                    if (Version.Parse(App.List_APIMaster.ElementAt(index).app_version) > Version.Parse(VersionTracking.CurrentVersion))
                     {
-                        if (App.List_APIMaster.ElementAt(indexa).app_update_type == "M")
+                        if (App.List_APIMaster.ElementAt(index).app_update_type == "M")
                         {
-                            Application.Current.MainPage = new NavigationPage(new UpdateNowPage(indexa)) { BarBackgroundColor = Color.FromHex("#1976D2"), BarTextColor = Color.WhiteSmoke };
+                            Application.Current.MainPage = new NavigationPage(new UpdateNowPage(index)) { BarBackgroundColor = Color.FromHex("#1976D2"), BarTextColor = Color.WhiteSmoke };
                             return;
                         }
                         else
                         {
-                            var answer = await DisplayAlert("New Version Available", "There is a newer version v(" + App.List_APIMaster.ElementAt(indexa).app_version + ") of this app available\n\nWhat's New: " + App.List_APIMaster.ElementAt(indexa).app_update_remarks, "Update Now", "Cancel");
+                            var answer = await DisplayAlert("New Version Available", "There is a newer version v(" + App.List_APIMaster.ElementAt(index).app_version + ") of this app available\n\nWhat's New: " + App.List_APIMaster.ElementAt(index).app_update_remarks, "Update Now", "Cancel");
                             if (answer == true)
                             {
-                                await Launcher.OpenAsync(App.List_APIMaster.ElementAt(indexa).app_download_link);
+                                await Launcher.OpenAsync(App.List_APIMaster.ElementAt(index).app_download_link);
                                 // Once the store link is opened, this appearance skips the
                                 // refreshes. Cancelling falls through to them instead.
                                 return;
@@ -156,9 +156,9 @@ namespace Valrevex
                 {
                     if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetRestHouse")).ElementAt(0).UpdateY_N == "Y")
                     {
-                        HitService mm = new HitService();
+                        HitService service = new HitService();
                         Loading_activity.IsVisible = true;
-                        await mm.GetRestHouse();
+                        await service.GetRestHouse();
                         Loading_activity.IsVisible = false;
                     }
                 }
@@ -167,9 +167,9 @@ namespace Valrevex
                 {
                     if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetGADNotifications")).ElementAt(0).UpdateY_N == "Y")
                     {
-                        HitService mm = new HitService();
+                        HitService service = new HitService();
                         Loading_activity.IsVisible = true;
-                        await mm.GetGADNotifications();
+                        await service.GetGADNotifications();
                         Loading_activity.IsVisible = false;
                     }
                 }
@@ -179,16 +179,16 @@ namespace Valrevex
                 {
                     if (App.List_APIMaster.FindAll(x => x.api_name.Contains("GetVisitPurpose")).ElementAt(0).UpdateY_N == "Y")
                     {
-                        HitService mm = new HitService();
+                        HitService service = new HitService();
                         Loading_activity.IsVisible = true;
-                        await mm.GetVisitPurpose();
+                        await service.GetVisitPurpose();
                         Loading_activity.IsVisible = false;
                     }
                 }
                 catch
                 {
-                    HitService mm = new HitService();
-                    await mm.GetVisitPurpose();
+                    HitService service = new HitService();
+                    await service.GetVisitPurpose();
                 }
             }
             catch { }

@@ -37,8 +37,8 @@ namespace Valrevex
         }
         private async void Logout_Clicked(object sender, EventArgs e)
         {
-            bool a = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Logout from Him-Atithi App", "Click 'Logout' button to logout from this device OR Click 'Cancel' to close this alert without logging out!", "Logout", "Cancel");
-            if (a == true)
+            bool answer = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Logout from Him-Atithi App", "Click 'Logout' button to logout from this device OR Click 'Cancel' to close this alert without logging out!", "Logout", "Cancel");
+            if (answer == true)
             {
                 // Reads the PIN before Clear wipes every preference, so it can be written back and
                 // survive logout.
