@@ -196,8 +196,6 @@ namespace Valrevex
                 }
             }
 
-            var str = Encoding.UTF8.GetString(imageData as byte[]);
-
             return imageData;
         }
         public static async Task<string[]> UploadPhoto(Image image)
@@ -337,7 +335,7 @@ namespace Valrevex
 
                         if (bytess.Length > 1)
                         {
-                            var filePath = await WriteFileFromByteArray("mybooking.pdf", bytess);
+                            await WriteFileFromByteArray("mybooking.pdf", bytess);
                             await Application.Current.MainPage.Navigation.PushAsync(new MyWebPage());
                         }
                         else

@@ -16,7 +16,7 @@ namespace Valrevex
 
             try
             {
-                Entry_Mobile.Text = Entry_Mobile.Text = Preferences.Get("UserMobile", default(string));
+                Entry_Mobile.Text = Preferences.Get("UserMobile", default(string));
                 Entry_FullName.Text = Preferences.Get("Name", default(string));
                 Entry_Desination.Text = Preferences.Get("Designation", default(string));
                 Entry_Department.Text = Preferences.Get("Department", default(string));

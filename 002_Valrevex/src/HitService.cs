@@ -268,13 +268,13 @@ namespace Valrevex
 
                         try
                         {
-                            return JArray.Parse(@result);
+                            return JArray.Parse(result);
                         }
                         catch (Exception ex)
                         {
                             try
                             {
-                                JObject jsonObject = JObject.Parse(@result);
+                                JObject jsonObject = JObject.Parse(result);
 
                                 await Application.Current.MainPage.DisplayAlert("Application ID: "+ApplicationCode_, jsonObject["response"].ToString(), "OK");
 
@@ -328,8 +328,6 @@ namespace Valrevex
                     })
                     {
                         string lc_str = "Mobile=" + HttpUtility.UrlEncode(App.Encrypt(Mobile_));
-
-                        App.Encrypt(Mobile_);
 
                         var content = new StringContent(lc_str, Encoding.UTF8, "application/x-www-form-urlencoded");
 
@@ -1074,7 +1072,7 @@ namespace Valrevex
 
                             if(!string.IsNullOrEmpty(result))
                             {
-                                return JArray.Parse(@result);
+                                return JArray.Parse(result);
                             }
                             else
                             {
@@ -1085,7 +1083,7 @@ namespace Valrevex
                         {
                             try
                             {
-                                JObject jsonObject = JObject.Parse(@result);
+                                JObject jsonObject = JObject.Parse(result);
 
                                 await Application.Current.MainPage.DisplayAlert("Application ID: " + ApplicationCode_, jsonObject["response"].ToString(), "OK");
 
@@ -1137,9 +1135,6 @@ namespace Valrevex
                     })
                     {
 
-                        string lc_Str = "ApplicationCode=" + App.Encrypt(ApplicationCode_) +
-                            "\nMobile=" + App.Encrypt(Mobile_);
-
                         string lcstr = "ApplicationCode=" + HttpUtility.UrlEncode(App.Encrypt(ApplicationCode_)) + "&Mobile=" + HttpUtility.UrlEncode(App.Encrypt(Mobile_));
 
                         var content = new StringContent(lcstr, Encoding.UTF8, "application/x-www-form-urlencoded");
@@ -1162,7 +1157,7 @@ namespace Valrevex
                         try
                         {
 
-                            JObject jsonObject = JObject.Parse(@result);
+                            JObject jsonObject = JObject.Parse(result);
 
                             if (jsonObject.HasValues)
                             {

@@ -55,7 +55,7 @@ namespace Valrevex
             }
             try
             {
-                Entry_Mobile.Text = Entry_Mobile.Text = Preferences.Get("UserMobile", null); ;
+                Entry_Mobile.Text = Preferences.Get("UserMobile", null);
                 Entry_Name.Text = Preferences.Get("Name", null);
                 Entry_Designation.Text = Preferences.Get("Designation", null);
                 Entry_Department.Text = Preferences.Get("Department", null);

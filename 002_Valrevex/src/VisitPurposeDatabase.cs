@@ -26,7 +26,7 @@ namespace Valrevex
             // The GROUP BY on PurposeCode keeps one row per code, so a reason seeded more than
             // once still shows once. The result is cached in App.ListVisitPurposes for the rest of
             // the app.
-            App.ListVisitPurposes = (conn.Query<VisitPurpose>("Select * from VisitPurpose group by PurposeCode", new object[] { })); ;
+            App.ListVisitPurposes = conn.Query<VisitPurpose>("Select * from VisitPurpose group by PurposeCode");
             return App.ListVisitPurposes.ToList();
         }
 
@@ -46,20 +46,20 @@ namespace Valrevex
 
         public string DeleteVisitPurpose()
         {
-            conn.Query<VisitPurpose>("delete from VisitPurpose", new object[] { });
+            conn.Query<VisitPurpose>("delete from VisitPurpose");
             return "success";
         }
 
         public string DeleteVisitPurposeByID(int _ID)
         {
             // The integer goes straight into the SQL text, so the match is against a bare number.
-            conn.Query<VisitPurpose>(string.Format("delete from VisitPurpose where PurposeCode = {0}", _ID), new object[] { });
+            conn.Query<VisitPurpose>(string.Format("delete from VisitPurpose where PurposeCode = {0}", _ID));
             return "success";
         }
 
         public string Custom(string query)
         {
-            conn.Query<VisitPurpose>(query, new object[] { });
+            conn.Query<VisitPurpose>(query);
             return "success";
         }
 
@@ -85,7 +85,7 @@ namespace Valrevex
             try
             {
             // Each call inserts another 'Private' row with code '2'.
-            conn.Query<VisitPurpose>("insert into VisitPurpose (Purpose,PurposeCode) values ('Private','2') ", new object[] { });
+            conn.Query<VisitPurpose>("insert into VisitPurpose (Purpose,PurposeCode) values ('Private','2') ");
             return "success";
             }catch
             {
