@@ -73,8 +73,8 @@ namespace Valrevex
                 // the same order.
                 FamilyRelationCode = App.ListFamilyRelations.ElementAt(Picker_Relation.SelectedIndex).fam_rel_id;
             }
-            // The accommodation is looked up by position in App.ListAccommodations, the list bound
-            // on line 23. Dates are sent as dd-MM-yyyy text, for example "05-03-2024".
+            // The accommodation is looked up by position in App.ListAccommodations, the picker's
+            // list from the constructor. Dates are sent as dd-MM-yyyy text, for example "05-03-2024".
             await Navigation.PushAsync(new NewApplicationPage(App.ListAccommodations.ElementAt(Picker_Accommodation.SelectedIndex).RestHouseCode, PurposeCode,bookingFor,Entry_familyName.Text,NoOfRooms, Date_fromDate.Date.ToString("dd-MM-yyyy"), Entry_ToDate.Text,FamilyRelationCode));
         }
         
